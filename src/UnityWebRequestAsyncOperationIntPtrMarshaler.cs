@@ -1,0 +1,15 @@
+using UnityEngine;
+using WinRTBridge;
+using UnityEngine.Networking;
+
+namespace WinRTBridge
+{
+    /// <summary>
+    /// Declares no accessors of its own; exposes one shared Instance.
+    /// </summary>
+    class UnityWebRequestAsyncOperationIntPtrMarshaler : IIntPtrMarshaler
+    {
+        static public readonly UnityWebRequestAsyncOperationIntPtrMarshaler Instance =
+            new UnityWebRequestAsyncOperationIntPtrMarshaler();
+    }
+}
