@@ -6,7 +6,7 @@ namespace WinRTBridge
     /// <summary>
     /// Declares no SetIntPtr or GetIntPtr of its own.
     /// </summary>
-    class AssetBundleRecompressOperationIntPtrMarshaler : IIntPtrMarshaler
+    class AssetBundleRecompressOperationIntPtrMarshaler : AsyncOperationIntPtrMarshaler
     {
     }
 }

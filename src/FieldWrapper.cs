@@ -47,7 +47,7 @@ namespace WinRTBridge
 			// For a value-type declaring type the assignment lands on the unboxed copy, so the
 			// change does not reach the caller's boxed object.
 			var fieldExp = Expression.Field(typeThis,field);
-			return (Action<object,object>) Expression.Lambda(Expression.Assign(fieldExp,unboxValue),targetExp,valueExp).Compile();
+			return Expression.Lambda<Action<object,object>>(Expression.Assign(fieldExp,unboxValue),targetExp,valueExp).Compile();
 		}
 
 		static Func<object,object> CreateGetter(FieldInfo field, Type classType)

@@ -302,7 +302,7 @@ namespace WinRTBridge
             // 11 bits for blockId (max 2048 blocks , * MaximumHandlesPerBlock 2048 == 4M references)
             // 11 bits for handleIdInBlock (max 2048 - MaximumHandlesPerBlock 2048 == 4M references)
             // 32 bits for HashCode
-            Int64 localHandleId = (((Int64)blockId) << kMaxHandlesShift) | (Int64)objectHandleIdInBlock;
+            Int64 localHandleId = (((Int64)blockId) << Block.kMaxHandlesShift) | (Int64)objectHandleIdInBlock;
             // Identity hash, not an overridable GetHashCode, so the check is stable for a given
             // object.
             int hashCode = RuntimeHelpers.GetHashCode(o);

@@ -119,7 +119,7 @@ namespace WinRTBridge
             }
             catch (System.Exception ex)
             {
-                WinRTBridge.ExceptionHandling.LogException(ex, "MarshalNativePtrIntoFirstField type: " + instance.GetType().FullName);
+                ExceptionHandling.LogException(ex, "MarshalNativePtrIntoFirstField type: " + instance.GetType().FullName);
             }
         }
 
@@ -155,7 +155,7 @@ namespace WinRTBridge
             }
             catch (System.Exception ex)
             {
-                WinRTBridge.ExceptionHandling.LogException(ex, "MarshalFirstFieldIntoNativePtr type: " + instance.GetType().FullName);
+                ExceptionHandling.LogException(ex, "MarshalFirstFieldIntoNativePtr type: " + instance.GetType().FullName);
             }
 
             return 0;

@@ -81,7 +81,7 @@ namespace WinRTBridge
 		/// a fixed order that native code indexes by position, so reordering, adding or removing a
 		/// write here breaks every later slot unless the native layout changes to match.
 		/// </summary>
-		public void InitializeFunctionTable (long table)
+		public unsafe void InitializeFunctionTable (long table)
 		{
 
 			// The first 23 entries are bound by name to static methods of this engine type, so

@@ -211,6 +211,20 @@ namespace WinRTBridge
             return propertyName;
         }
 
+        /// <summary>
+        /// Mirror of SerializationWeaverWriter.WriteArrayOfByte: a 4-byte length, then that many
+        /// bytes, with no alignment.
+        /// </summary>
+        public unsafe byte[] ReadArrayOfByte()
+        {
+            byte[] value = new byte[ReadInt32()];
+            fixed (byte* arr = value)
+            {
+                _serializationReader_Read((long)arr, value.Length);
+            }
+            return value;
+        }
+
         public List<byte> ReadListOfByte()
         {
             // Copies the bytes out of the array into a new list, so the list and the array do not

@@ -154,6 +154,15 @@ namespace WinRTBridge
             _serializationWriter_WriteAnimationCurve((long)value.m_Ptr);
         }
 
+        internal void WriteStruct(Type type, object value)
+        {
+            // Mirror of SerializationReader.ReadStruct: the boxed struct is pinned so native code
+            // reads straight from it.
+            var pin = GCHandle.Alloc(value, GCHandleType.Pinned);
+            _serializationWriter_Write((long)pin.AddrOfPinnedObject(), Marshal.SizeOf(type), Serialization.ShouldAlign(type));
+            pin.Free();
+        }
+
         /// <summary>
         /// Order matters: primitives and string first, then collections, engine objects, structs
         /// and enums, and plain classes last, because engine types are classes too.

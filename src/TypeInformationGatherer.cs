@@ -62,5 +62,23 @@ namespace WinRTBridge
         {
             *target = value;
         }
+
+        /// <summary>
+        /// Fills the player's record at typeInformation, five pointer-sized slots in order: name,
+        /// namespace and assembly name (UTF-8 copies the player frees with FreeCoTaskMem), then the
+        /// ids of the base type and of the array element type, 0 for none.
+        /// </summary>
+        internal static unsafe void GatherTypeInfo(int typeId, IntPtr typeInformation)
+        {
+            Type type = TypeInformation.GetTypeFromTypeId(typeId);
+            var typeInfo = type.GetTypeInfo();
+            IntPtr* slots = (IntPtr*)typeInformation;
+
+            AllocAndCopyString(GetTypeName(type), &slots[0]);
+            AllocAndCopyString(type.Namespace, &slots[1]);
+            AllocAndCopyString(typeInfo.Assembly.GetName().Name, &slots[2]);
+            StorePtr((void**)&slots[3], (void*)TypeInformation.GetTypeIdFromType(typeInfo.BaseType));
+            StorePtr((void**)&slots[4], (void*)TypeInformation.GetTypeIdFromType(type.IsArray ? type.GetElementType() : null));
+        }
     }
 }

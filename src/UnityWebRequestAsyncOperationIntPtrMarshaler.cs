@@ -7,7 +7,7 @@ namespace WinRTBridge
     /// <summary>
     /// Declares no accessors of its own; exposes one shared Instance.
     /// </summary>
-    class UnityWebRequestAsyncOperationIntPtrMarshaler : IIntPtrMarshaler
+    class UnityWebRequestAsyncOperationIntPtrMarshaler : AsyncOperationIntPtrMarshaler
     {
         static public readonly UnityWebRequestAsyncOperationIntPtrMarshaler Instance =
             new UnityWebRequestAsyncOperationIntPtrMarshaler();

@@ -7,7 +7,7 @@ namespace WinRTBridge
     /// <summary>
     /// Declares no SetIntPtr or GetIntPtr of its own.
     /// </summary>
-    class XRDisplaySubsystemIntPtrMarshaler : IIntPtrMarshaler
+    class XRDisplaySubsystemIntPtrMarshaler : SubsystemIntPtrMarshaler
     {
     }
 }
