@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using UnityEngine;
@@ -73,6 +74,12 @@ namespace BridgeTests
             Assert.StartsWith("Failed to load assemblies:", utils.LoadAssembliesError);
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static WeakReference Unreachable()
+        {
+            return new WeakReference(new object());
+        }
+
         [Fact]
         public void UtilsHandContentAndObjectsToThePlayer()
         {
@@ -90,9 +97,11 @@ namespace BridgeTests
             Assert.False(utils.CompareObjects(Player.Handle(o), Player.Handle(new GameObject())));
 
             Assert.Equal(GC.MaxGeneration, utils.GCMaxGeneration());
+            var unreachable = Unreachable();
             utils.GCCollect(utils.GCMaxGeneration());
             utils.GCWaitForPendingFinalizers();
-            Assert.True(utils.GCGetTotalMemory(false) > 0);
+            Assert.False(unreachable.IsAlive);
+            Assert.NotEqual(0, utils.GCGetTotalMemory(true));
 
             int gui = GUI.s_CleanupRootsCalls, events = UnityEngine.Event.s_CleanupRootsCalls;
             utils.CleanUnityRootObjects();
