@@ -76,7 +76,7 @@ namespace BridgeTests
         }
 
         [Fact]
-        public unsafe void ManagedObjectsGoToTheirCallbacksInOrder()
+        public void ManagedObjectsGoToTheirCallbacksInOrder()
         {
             var m = Marshalling;
             m.SetupMarshalCallbacks(
@@ -164,10 +164,7 @@ namespace BridgeTests
             m.MarshalManagedConstraintSource(Player.Handle(new ConstraintSource { sourceTransform = transform, weight = 0.25f }), 11);
             Assert.Equal(new object[] { 11L, transform, 0.25f }, sent["constraint"]);
 
-            var matrix = new Matrix4x4();
-            float* cells = (float*)&matrix;
-            for (int i = 0; i < 16; i++)
-                cells[i] = i;
+            var matrix = Player.CountingMatrix();
             var sprite = new Sprite();
             m.MarshalManagedTileData(Player.Handle(new TileData { sprite = sprite, color = new Color(1, 0, 0, 1), transform = matrix, gameObject = prefab, flags = (TileFlags)3 }), 12);
             var rows = Enumerable.Range(0, 4).Select(r => (object)new ColorWrapper { r = 4 * r, g = 4 * r + 1, b = 4 * r + 2, a = 4 * r + 3 });

@@ -65,5 +65,29 @@ namespace BridgeTests
         {
             return TypeInformation.GetTypeIdFromType(type);
         }
+
+        /// <summary>
+        /// The engine objects the player knows by instance id.
+        /// </summary>
+        public static readonly Dictionary<int, UnityEngine.Object> EngineObjects = new Dictionary<int, UnityEngine.Object>();
+
+        public static T Engine<T>() where T : UnityEngine.Object, new()
+        {
+            var o = new T();
+            EngineObjects[o.GetInstanceID()] = o;
+            return o;
+        }
+
+        /// <summary>
+        /// A matrix whose sixteen floats, in memory order, are 0 to 15.
+        /// </summary>
+        public static unsafe Matrix4x4 CountingMatrix()
+        {
+            var matrix = new Matrix4x4();
+            float* cells = (float*)&matrix;
+            for (int i = 0; i < 16; i++)
+                cells[i] = i;
+            return matrix;
+        }
     }
 }

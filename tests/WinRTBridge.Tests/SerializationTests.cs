@@ -55,7 +55,6 @@ namespace BridgeTests
     {
         readonly List<byte> stream = new List<byte>();
         int position;
-        readonly Dictionary<int, UnityEngine.Object> engineObjects = new Dictionary<int, UnityEngine.Object>();
         string duringSerialize;
 
         void Write(long ptr, int size, bool align)
@@ -85,22 +84,15 @@ namespace BridgeTests
         {
             int instanceId;
             Read((long)&instanceId, 4, false);
-            return Player.Handle(instanceId == 0 ? null : engineObjects[instanceId]);
-        }
-
-        T Engine<T>() where T : UnityEngine.Object, new()
-        {
-            var o = new T();
-            engineObjects[o.GetInstanceID()] = o;
-            return o;
+            return Player.Handle(instanceId == 0 ? null : Player.EngineObjects[instanceId]);
         }
 
         [Fact]
         public void ScriptsRoundTripThroughTheNativeStream()
         {
             var serialization = Player.Bridge.MonoBehaviourSerialization;
-            var weapon = Engine<GameObject>();
-            var target = Engine<GameObject>();
+            var weapon = Player.Engine<GameObject>();
+            var target = Player.Engine<GameObject>();
             var hero = new Hero
             {
                 b = 200, i = -7, f = 1.5f, d = 2.25, s = "héro", flag = true, mood = Mood.Grumpy, list = new List<int> { 3, 1, 4 }, array = new[] { 10, 20 },

@@ -23,7 +23,6 @@ namespace BridgeTests
         static readonly Queue<object> passed = new Queue<object>();
         static readonly List<IntPtr> lent = new List<IntPtr>();
         static readonly List<IntPtr> freed = new List<IntPtr>();
-        static readonly Dictionary<int, UnityEngine.Object> engineObjects = new Dictionary<int, UnityEngine.Object>();
 
         static void Move(void* data, int size)
         {
@@ -42,7 +41,7 @@ namespace BridgeTests
         {
             int instanceId;
             Move(&instanceId, 4);
-            return Player.Handle(instanceId == 0 ? null : engineObjects[instanceId]);
+            return Player.Handle(instanceId == 0 ? null : Player.EngineObjects[instanceId]);
         }
 
         [UnmanagedCallersOnly] static void Align() { events.Add("align"); if (writing) while (stream.Count % 4 != 0) stream.Add(0); else position = (position + 3) / 4 * 4; }
@@ -51,7 +50,7 @@ namespace BridgeTests
         [UnmanagedCallersOnly] static long ReadPPtr() { return HandleFromStream(); }
         [UnmanagedCallersOnly] static void TransferStruct(long ptr) { structPointers.Add(ptr); }
         [UnmanagedCallersOnly] static void TransferPropertyName(PropertyName* name) { Move(name, sizeof(PropertyName)); }
-        [UnmanagedCallersOnly] static long Remap(int oldInstanceId) { return Player.Handle(engineObjects[-oldInstanceId]); }
+        [UnmanagedCallersOnly] static long Remap(int oldInstanceId) { return Player.Handle(Player.EngineObjects[-oldInstanceId]); }
 
         static void Named(nint name) { events.Add(Marshal.PtrToStringUTF8(name)); }
         [UnmanagedCallersOnly] static void Named1(void* data, nint name) { Named(name); Move(data, 1); }
@@ -115,22 +114,6 @@ namespace BridgeTests
             structPointers.Clear();
         }
 
-        static T Engine<T>() where T : UnityEngine.Object, new()
-        {
-            var o = new T();
-            engineObjects[o.GetInstanceID()] = o;
-            return o;
-        }
-
-        static Matrix4x4 Counting()
-        {
-            var matrix = new Matrix4x4();
-            float* cells = (float*)&matrix;
-            for (int i = 0; i < 16; i++)
-                cells[i] = i;
-            return matrix;
-        }
-
         [Fact]
         public void WeaverWriterAndReaderMoveEachKindThroughTheStream()
         {
@@ -140,8 +123,8 @@ namespace BridgeTests
             Player.Bridge.SetupSerializationReader(align, transfer, (long)(delegate* unmanaged<long>)&ReadPPtr, transferStruct, transferStruct, transferStruct, transferStruct, propertyName);
             var writer = SerializedStateWriter.Instance;
             var reader = SerializedStateReader.Instance;
-            var hero = Engine<GameObject>();
-            var matrix = Counting();
+            var hero = Player.Engine<GameObject>();
+            var matrix = Player.CountingMatrix();
             var name = new PropertyName { id = 77 };
 
             Start(true);
@@ -201,7 +184,7 @@ namespace BridgeTests
 
             var old = new GameObject();
             var replacement = new GameObject();
-            engineObjects[-old.GetInstanceID()] = replacement;
+            Player.EngineObjects[-old.GetInstanceID()] = replacement;
             Assert.Same(replacement, PPtrRemapper.Instance.GetNewInstanceToReplaceOldInstance(old));
             Assert.Null(PPtrRemapper.Instance.GetNewInstanceToReplaceOldInstance("not an engine object"));
         }
@@ -236,8 +219,8 @@ namespace BridgeTests
             Player.Bridge.SetupNamedSerializationReader((long)table);
             var writer = SerializedNamedStateWriter.Instance;
             var reader = SerializedNamedStateReader.Instance;
-            var hero = Engine<GameObject>();
-            var matrix = Counting();
+            var hero = Player.Engine<GameObject>();
+            var matrix = Player.CountingMatrix();
             var name = new PropertyName { id = 77 };
 
             Start(true);
