@@ -281,12 +281,12 @@ namespace UnityEngine
         public Resolution[] m_Resolutions;
     }
 
-    public struct Resolution { public int width, height; }
-    public struct ContactPoint { public Vector3 point; }
-    public struct ContactPoint2D { public Vector2 point; }
-    public struct Plane { public Vector3 normal; }
-    public struct Ray { public Vector3 origin; }
-    public struct Touch { public int fingerId; }
+    public struct Resolution { }
+    public struct ContactPoint { }
+    public struct ContactPoint2D { }
+    public struct Plane { }
+    public struct Ray { }
+    public struct Touch { }
 
     public class AnimationEvent
     {

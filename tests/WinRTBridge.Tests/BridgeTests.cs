@@ -116,6 +116,7 @@ namespace BridgeTests
             public override void WriteLine(string message) { Lines.AppendLine(message); }
         }
 
+        // Debug.WriteLine is compiled in only in Debug builds, which the README's test command makes.
         [Fact]
         public unsafe void LogWritesTheUtf8MessageToTheDebugListeners()
         {

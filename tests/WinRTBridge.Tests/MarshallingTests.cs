@@ -240,7 +240,7 @@ namespace BridgeTests
             m.MarshallNativeMonoTreePrototypeTo(Player.Handle(prefab), 0.3f, Player.Handle(tree));
             Assert.Equal(new object[] { prefab, 0.3f }, new object[] { tree.prefab, tree.bendFactor });
 
-            var resolutions = new[] { new Resolution { width = 640, height = 480 } };
+            var resolutions = new Resolution[2];
             Assert.Equal(new object[] { "cam", "depth", 2, (WebCamKind)1, resolutions }, Fields(Player.Object(m.MarshallNativeMonoWebCamDeviceTo("cam", "depth", 2, 1, GCHandledObjects.ArrayToGCHandle(resolutions)))));
 
             var rigidbody = new Rigidbody();
