@@ -14,6 +14,9 @@ namespace WinRTBridge
         static string GetTypeName(Type type)
         {
             var typeInfo = type.GetTypeInfo();
+            if (type.IsArray)
+                return GetTypeName(type.GetElementType()) + "[" + new string(',', type.GetArrayRank() - 1) + "]";
+
             string name = type.Name;
 
             if (typeInfo.IsNested)

@@ -56,8 +56,8 @@ namespace BridgeTests
             IntPtr* record = stackalloc IntPtr[5];
             gather(Player.TypeId(typeof(Outer.Inner<List<int>>)), (IntPtr)record);
             Assert.Equal(new object[] { "Outer+Inner`1[System.Collections.Generic.List`1[System.Int32]]", "BridgeTests", "WinRTBridge.Tests", (long)Player.TypeId(typeof(object)), 0L }, Record(record));
-            gather(Player.TypeId(typeof(int[])), (IntPtr)record);
-            Assert.Equal(new object[] { "Int32[]", "System", "System.Private.CoreLib", (long)Player.TypeId(typeof(Array)), (long)Player.TypeId(typeof(int)) }, Record(record));
+            gather(Player.TypeId(typeof(List<Mood>[])), (IntPtr)record);
+            Assert.Equal(new object[] { "List`1[BridgeTests.Mood][]", "System.Collections.Generic", "System.Private.CoreLib", (long)Player.TypeId(typeof(Array)), (long)Player.TypeId(typeof(List<Mood>)) }, Record(record));
             gather(Player.TypeId(typeof(object)), (IntPtr)record);
             Assert.Equal(new object[] { "Object", "System", "System.Private.CoreLib", 0L, 0L }, Record(record));
 
