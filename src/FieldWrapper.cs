@@ -28,8 +28,8 @@ namespace WinRTBridge
 		{ 
 			ParameterExpression targetExp = Expression.Parameter(typeof(object),"target");
 			// TypeAs yields null for a target of the wrong type, so the field access then throws
-			// NullReferenceException, not InvalidCastException.
-			UnaryExpression typeThis = Expression.TypeAs(targetExp,classType);
+			// NullReferenceException, not InvalidCastException. A struct target is unboxed in place.
+			UnaryExpression typeThis = classType.GetTypeInfo().IsValueType ? Expression.Unbox(targetExp,classType) : Expression.TypeAs(targetExp,classType);
 
 			ParameterExpression valueExp = Expression.Parameter(typeof(object),"value");
 		 	UnaryExpression unboxValue;
@@ -44,8 +44,7 @@ namespace WinRTBridge
 				unboxValue = Expression.Unbox(valueExp,field.FieldType);		
 			}
 
-			// For a value-type declaring type the assignment lands on the unboxed copy, so the
-			// change does not reach the caller's boxed object.
+			// For a value-type declaring type the assignment lands in the caller's boxed object.
 			var fieldExp = Expression.Field(typeThis,field);
 			return Expression.Lambda<Action<object,object>>(Expression.Assign(fieldExp,unboxValue),targetExp,valueExp).Compile();
 		}
@@ -53,7 +52,7 @@ namespace WinRTBridge
 		static Func<object,object> CreateGetter(FieldInfo field, Type classType)
 		{ 
 			ParameterExpression targetExp = Expression.Parameter(typeof(object),"target");
-			UnaryExpression typeThis = Expression.TypeAs(targetExp,classType);	
+			UnaryExpression typeThis = classType.GetTypeInfo().IsValueType ? Expression.Unbox(targetExp,classType) : Expression.TypeAs(targetExp,classType);	
 			MemberExpression fieldExp = Expression.Field(typeThis,field);
 			// Boxes value-type fields so every getter has the same object signature.
 			UnaryExpression boxExp = Expression.Convert(fieldExp,typeof(object));

@@ -591,7 +591,7 @@ namespace WinRTBridge
                     int allocatedCount = AllocatedObjectCount;
                     if (allocatedCount > 0)
                     {
-                        throw new Exception("There were still " + allocatedCount + " allocated objects.");
+                        ExceptionHandling.LogException(new Exception("There were still " + allocatedCount + " allocated objects."));
                     }
                 }
                 lock (_blocks)

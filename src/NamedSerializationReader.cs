@@ -178,18 +178,16 @@ namespace WinRTBridge
         }
 
         /// <summary>
-        /// Same as ReadArrayOfByte, but element by element into a list presized to the reported
-        /// length.
+        /// Mirror of NamedSerializationWriter.WriteListOfByte: a sequence group of unnamed bytes,
+        /// read into a list presized to the reported length.
         /// </summary>
-        public unsafe List<byte> ReadListOfByte(IntPtr fieldName){
-            byte* dataPointer;
-            int size;
-            transferFunctions.byteArrayTransfer (&dataPointer, &size, fieldName);
+        public List<byte> ReadListOfByte(IntPtr fieldName){
+            int size = this.BeginSequenceGroup (fieldName);
             List<byte> data = new List<byte> (size);
             for (int i = 0; i < size; i++) {
-                data.Add (dataPointer [i]);
+                data.Add (this.ReadByte (IntPtr.Zero));
             }
-            transferFunctions.freeTemporaryMemory (dataPointer);
+            this.EndMetaGroup ();
             return data;
         }
 

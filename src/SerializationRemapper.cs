@@ -48,7 +48,8 @@ namespace WinRTBridge
             {
                 for  (int i = 0; i < list.Count; i++)
                 {
-                    RemapFieldsOf(list[i], listType, remapper);
+                    if (list[i] != null)
+                        RemapFieldsOf(list[i], listType, remapper);
                 }
             }
         }

@@ -119,9 +119,10 @@ namespace WinRTBridge
         {
             if (value == null)
             {
-                // A null string is written as length 0 with no padding, so it reads back as an
-                // empty string, not null.
+                // A null string is written as length 0 and padded like any string, so it reads
+                // back as an empty string, not null.
                 WriteInt32(0);
+                Align();
             }
             else
             {

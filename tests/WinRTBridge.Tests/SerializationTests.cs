@@ -124,6 +124,14 @@ namespace BridgeTests
             var bare = new Hero();
             serialization.Serialize(Player.Handle(bare));
             Assert.NotNull(bare.stats);
+
+            // A boxed struct handed over takes the same field pass, and its fields land in the box.
+            object spot = new Vector3(4, 5, 6), spotCopy = new Vector3();
+            stream.Clear();
+            position = 0;
+            serialization.Serialize(Player.Handle(spot));
+            serialization.Deserialize(Player.Handle(spotCopy));
+            Assert.Equal(spot, spotCopy);
         }
 
         public class Armory : MonoBehaviour

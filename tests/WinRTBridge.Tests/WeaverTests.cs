@@ -133,6 +133,7 @@ namespace BridgeTests
             writer.WriteString("héllo");
             // 45 bytes of primitives, the length, six UTF-8 bytes, padded to four.
             Assert.Equal(56, stream.Count);
+            writer.WriteByte(9);
             writer.WriteString(null);
             writer.WriteArrayOfByte(new byte[] { 1, 2, 3 });
             writer.WriteListOfByte(new List<byte> { 4, 5 });
@@ -149,11 +150,11 @@ namespace BridgeTests
             writer.WriteGradient(new Gradient { m_Ptr = new IntPtr(0x14) });
             writer.Align();
             Assert.Equal(new long[] { 0x11, 0x12, 0, 0x14 }, structPointers);
-            Assert.Equal(new[] { "align", "align" }, events);
+            Assert.Equal(new[] { "align", "align", "align" }, events);
 
             Start(false);
-            Assert.Equal(new object[] { (sbyte)-3, (byte)200, 'x', (short)-300, (ushort)60000, -70000, 4000000000u, -5L << 40, ulong.MaxValue, 1.5f, 2.25, true, "héllo", "" },
-                new object[] { reader.ReadSByte(), reader.ReadByte(), reader.ReadChar(), reader.ReadInt16(), reader.ReadUInt16(), reader.ReadInt32(), reader.ReadUInt32(), reader.ReadInt64(), reader.ReadUInt64(), reader.ReadSingle(), reader.ReadDouble(), reader.ReadBoolean(), reader.ReadString(), reader.ReadString() });
+            Assert.Equal(new object[] { (sbyte)-3, (byte)200, 'x', (short)-300, (ushort)60000, -70000, 4000000000u, -5L << 40, ulong.MaxValue, 1.5f, 2.25, true, "héllo", (byte)9, "" },
+                new object[] { reader.ReadSByte(), reader.ReadByte(), reader.ReadChar(), reader.ReadInt16(), reader.ReadUInt16(), reader.ReadInt32(), reader.ReadUInt32(), reader.ReadInt64(), reader.ReadUInt64(), reader.ReadSingle(), reader.ReadDouble(), reader.ReadBoolean(), reader.ReadString(), reader.ReadByte(), reader.ReadString() });
             Assert.Equal(new byte[] { 1, 2, 3 }, reader.ReadArrayOfByte());
             Assert.Equal(new List<byte> { 4, 5 }, reader.ReadListOfByte());
             Assert.Equal(matrix, reader.ReadMatrix4x4());
@@ -258,17 +259,12 @@ namespace BridgeTests
             Assert.Equal(new Color32 { r = 1, g = 2, b = 3, a = 4 }, reader.ReadColor32(N("color")));
             Assert.Equal(name, reader.ReadPropertyName(N("name")));
             reader.BeginMetaGroup(N("meta"));
-            Assert.Equal(2, reader.BeginSequenceGroup(N("list")));
-            Assert.Equal(new byte[] { 4, 5 }, new[] { reader.ReadByte(IntPtr.Zero), reader.ReadByte(IntPtr.Zero) });
-            reader.EndMetaGroup();
+            Assert.Equal(new List<byte> { 4, 5 }, reader.ReadListOfByte(N("list")));
             reader.EndMetaGroup();
             reader.Align();
             Assert.Equal(written, events);
             Assert.Equal(stream.Count, position);
-
-            passed.Enqueue(new byte[] { 6, 7 });
-            Assert.Equal(new List<byte> { 6, 7 }, reader.ReadListOfByte(N("list")));
-            Assert.Equal(3, lent.Count);
+            Assert.Equal(2, lent.Count);
             Assert.Equal(lent, freed);
         }
     }
