@@ -44,10 +44,10 @@ namespace WinRTBridge
                 ParameterInfo[] parameters = method.GetParameters();
                 if (parameters.Length == methodParamTypes.Length)
                 {
-                    bool flag = true;
-                    for (int index = 0; index < parameters.Length && flag; ++index)
-                        flag = parameters[index].ParameterType == methodParamTypes[index];
-                    if (flag)
+                    bool parametersMatch = true;
+                    for (int index = 0; index < parameters.Length && parametersMatch; ++index)
+                        parametersMatch = parameters[index].ParameterType == methodParamTypes[index];
+                    if (parametersMatch)
                         return method;
                 }
             }

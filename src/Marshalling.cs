@@ -716,7 +716,7 @@ namespace WinRTBridge
             float iy,
             float iz,
             long rigidbody,
-            long collder,
+            long collider,
             int contactCount,
             long recycledContacts,
             long legacyContacts,
@@ -729,7 +729,7 @@ namespace WinRTBridge
                 collision.m_Impulse = new Vector3(ix, iy, iz);
                 collision.m_RelativeVelocity = new Vector3(rvx, rvy, rvz);
                 collision.m_Rigidbody = (Rigidbody) GCHandledObjects.GCHandleToObject(rigidbody);
-                collision.m_Collider = (Collider) GCHandledObjects.GCHandleToObject(collder);
+                collision.m_Collider = (Collider) GCHandledObjects.GCHandleToObject(collider);
                 collision.m_ContactCount = contactCount;
                 collision.m_RecycledContacts = (ContactPoint[]) GCHandledObjects.GCHandleToPinnedArrayObject(recycledContacts);
                 collision.m_LegacyContacts = (ContactPoint[]) GCHandledObjects.GCHandleToPinnedArrayObject(legacyContacts);
@@ -942,7 +942,7 @@ namespace WinRTBridge
         {
         }
 
-        public long MarshallNativeStructWithStringIntAndFloatTo(long a, int b, float c)
+        public long MarshallNativeStructWithStringIntAndFloatTo(long stringField, int intField, float floatField)
         {
             return 0;
         }

@@ -380,7 +380,7 @@ namespace WinRTBridge
         long CreateObjectFromTypeIdDelegate (int typeId, out long exception);
 
         private delegate
-        int GetBlittableStructSizeOfDelegate (int instance);
+        int GetBlittableStructSizeOfDelegate (int typeId);
 
         private unsafe delegate
         void FillIListWithObjectsDelegate (long listObject, long* scriptingObjects, int objectCount);

@@ -39,11 +39,11 @@ namespace WinRTBridge
 			_remapper = remapper;
 		}
 
-		public void Deserialize (long target_)
+		public void Deserialize (long targetHandle)
 		{
 			// The type is recorded before the field pass, so an exception thrown inside it leaves
 			// the type available for the report.
-			var target = GCHandledObjects.GCHandleToObject(target_);
+			var target = GCHandledObjects.GCHandleToObject(targetHandle);
 			_lastSerializableType = target.GetType();
 			Serialization.DeserializeFieldsOf(target, target.GetType(), _reader);
 			// Reached only on success. A thrown exception skips this reset on purpose and leaves
@@ -51,17 +51,17 @@ namespace WinRTBridge
 			_lastSerializableType = null;
 		}
 
-		public void Serialize (long target_)
+		public void Serialize (long targetHandle)
 		{
-			var target = GCHandledObjects.GCHandleToObject (target_);
+			var target = GCHandledObjects.GCHandleToObject (targetHandle);
 			_lastSerializableType = target.GetType ();
 			Serialization.SerializeFieldsOf (target, target.GetType (), _writer);
 			_lastSerializableType = null;
 		}
 
-		public void Remap (long target_)
+		public void Remap (long targetHandle)
 		{
-			var target = GCHandledObjects.GCHandleToObject (target_);
+			var target = GCHandledObjects.GCHandleToObject (targetHandle);
 			_lastSerializableType = target.GetType ();
 			SerializationRemapper.RemapFieldsOf (target, target.GetType (), _remapper);
 			_lastSerializableType = null;

@@ -13,14 +13,14 @@ namespace WinRTBridge
     [Preserve]
     internal class SerializationRemapper
     {
-        internal static bool ShouldTypeBeRemmaped(Type type)
+        internal static bool ShouldTypeBeRemapped(Type type)
         {
             return type.IsUnityEngineObject();
         }            
             
         internal static bool ShouldFieldBeRemapped (FieldInfo fieldInfo)
         {
-            return ShouldTypeBeRemmaped(fieldInfo.FieldType);
+            return ShouldTypeBeRemapped(fieldInfo.FieldType);
         }
             
         /// <summary>
@@ -29,7 +29,7 @@ namespace WinRTBridge
         /// </summary>
         internal static void RemapArray(IList list, Type listType, BridgeInterface.SerializationRemapper_GetScriptingWrapper remapper)
         {
-            if (ShouldTypeBeRemmaped(listType))
+            if (ShouldTypeBeRemapped(listType))
             {
                 for  (int i = 0; i != list.Count; i++)
                 {

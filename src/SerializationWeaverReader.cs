@@ -176,16 +176,16 @@ namespace WinRTBridge
 
         public object ReadAnimationCurve()
         {
-            var rect = new AnimationCurve();
-            _serializationReaderReadAnimationCurve((long)rect.m_Ptr);
-            return rect;
+            var curve = new AnimationCurve();
+            _serializationReaderReadAnimationCurve((long)curve.m_Ptr);
+            return curve;
         }
 
         public object ReadGradient()
         {
-            var rect = new Gradient();
-            _serializationReaderReadGradient((long)rect.m_Ptr);
-            return rect;
+            var gradient = new Gradient();
+            _serializationReaderReadGradient((long)gradient.m_Ptr);
+            return gradient;
         }
 
         public unsafe Matrix4x4 ReadMatrix4x4()

@@ -90,7 +90,7 @@ namespace BridgeInterface
         void MarshallNativeAsyncOperationPtrTo(long ptr, long dest);
         void MarshallNativeMonoTreePrototypeTo(long prefab, float bendFactor, long dest);
         long MarshallNativeMonoWebCamDeviceTo(object name, object depthCameraName, int flags, int kind, long resolutions);
-        void MarshallNativeMonoCollisionTo(float rvx, float rvy, float rvz, float ix, float iy, float iz, long rigidbody, long collder, int contactCount, long recycledContacts, long legacyContacts, long dest);
+        void MarshallNativeMonoCollisionTo(float rvx, float rvy, float rvz, float ix, float iy, float iz, long rigidbody, long collider, int contactCount, long recycledContacts, long legacyContacts, long dest);
         void MarshallNativeLightmapDataMonoTo(long light, long dir, long shadowMask, long dest);
         void MarshallNativeMonoDetailPrototype1To(long prototype, long prototypeTexture, float healthyColorR, float healthyColorG, float healthyColorB, float healthyColorA, float dryColorR, float dryColorG, float dryColorB, float dryColorA, long dest);
         void MarshallNativeMonoDetailPrototype2To(float minWidth, float maxWidth, float minHeight, float maxHeight, float noiseSpread, float bendFactor, int renderMode, int usePrototypeMesh, long dest);
@@ -104,7 +104,7 @@ namespace BridgeInterface
         long MarshallNativeMonoReflectionProbeBlendInfoTo(long probe, float weight);
         void MarshallNativeScriptingTilemapProxyTo(long tilemap, long dest);
         void MarshallNativeClassToStructTo(int intField, long stringField, long dest);
-        long MarshallNativeStructWithStringIntAndFloatTo(long a, int b, float c);
+        long MarshallNativeStructWithStringIntAndFloatTo(long stringField, int intField, float floatField);
         long MarshallNativeStructWith8ByteAndBoolFieldsTo(long intField, bool bool1, bool bool2, bool bool3);
         long CreateBoxedObjectFromPrimitiveBool(bool value);
         long CreateBoxedObjectFromPrimitiveSInt32(int value);
@@ -123,9 +123,9 @@ namespace BridgeInterface
         void SetNativeReader(ISerializationReader reader);
         void SetNativeWriter(ISerializationWriter writer);
         void SetNativeRemapper(SerializationRemapper_GetScriptingWrapper remapper);
-        void Deserialize(long target_);
-        void Serialize(long target_);
-        void Remap(long target_);
+        void Deserialize(long targetHandle);
+        void Serialize(long targetHandle);
+        void Remap(long targetHandle);
         string OutputFieldsOfLastSerializable();
     }
 
