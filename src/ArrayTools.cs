@@ -60,13 +60,13 @@ namespace WinRTBridge
 
 		public void SetArrayIntPtrValue (Int64 arrayObject, Int32 index, Int64 value)
 		{
-			ScriptingPinnedArray array = (ScriptingPinnedArray)(GCHandledObjects.GCHandleToObject (arrayObject));
+			ScriptingPinnedArray array = (ScriptingPinnedArray)GCHandledObjects.GCHandleToObject (arrayObject);
 			array.SetValue (index, new IntPtr (value));
 		}
 
 		public Int64 GetArrayIntPtrValue (Int64 arrayObject, Int32 index)
 		{
-			ScriptingPinnedArray array = (ScriptingPinnedArray)(GCHandledObjects.GCHandleToObject (arrayObject));
+			ScriptingPinnedArray array = (ScriptingPinnedArray)GCHandledObjects.GCHandleToObject (arrayObject);
 			// Unboxing a null element throws, so the slot must already hold an IntPtr.
 			return ((IntPtr)array.GetValue (index)).ToInt64 ();
 		}

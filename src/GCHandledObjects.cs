@@ -241,8 +241,7 @@ namespace WinRTBridge
                 {
                     ExceptionHandling.LogException(new Exception("Requested in correct block " + blockId + ", max blocks " + _blocks.Count));
                 }
-                IntPtr ptr = _blocks[blockId].PtrToReferences;
-                return  ptr.ToInt64();
+                return _blocks[blockId].PtrToReferences.ToInt64();
             }
         }
 
@@ -284,8 +283,7 @@ namespace WinRTBridge
 
         public Int64 ConvertObjectToPointer(Int64 handle)
         {
-            // The IntPtr cast is redundant; ConvertObject already returns one.
-            return ((IntPtr)ConvertObject<IntPtr>(handle)).ToInt64(); ;
+            return ConvertObject<IntPtr>(handle).ToInt64();
         }
 		#endregion
 
@@ -559,7 +557,7 @@ namespace WinRTBridge
                     throw new System.Exception("ValidateObject: referenceCount");
                 }
 
-                if (ptrToReferences != ((IntPtr)block.PtrToReferences).ToInt64())
+                if (ptrToReferences != block.PtrToReferences.ToInt64())
                 {
                     throw new System.Exception("ValidateObject: ptrToReferences");
                 }

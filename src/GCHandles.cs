@@ -15,12 +15,12 @@ namespace WinRTBridge
         {
             // Caller owns the returned handle and must Release it, or the object is kept alive.
             GCHandle o = GCHandle.Alloc(objWrapper);
-            return ((IntPtr)GCHandle.ToIntPtr(o)).ToInt64();
+            return GCHandle.ToIntPtr(o).ToInt64();
         }
         public Int64 CreateWeak(object objWrapper)
         {
             GCHandle o = GCHandle.Alloc(objWrapper, GCHandleType.Weak);
-            return ((IntPtr)GCHandle.ToIntPtr(o)).ToInt64();
+            return GCHandle.ToIntPtr(o).ToInt64();
         }
         public void Release(Int64 handle)
         {
@@ -82,8 +82,8 @@ namespace WinRTBridge
                 {
                     return 0;
                 }
-                addr = ((IntPtr)gcHandle.AddrOfPinnedObject()).ToInt64();
-                return ((IntPtr)GCHandle.ToIntPtr(gcHandle)).ToInt64();
+                addr = gcHandle.AddrOfPinnedObject().ToInt64();
+                return GCHandle.ToIntPtr(gcHandle).ToInt64();
             }
             catch (Exception)
             {

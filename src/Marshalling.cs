@@ -138,7 +138,7 @@ namespace WinRTBridge
 
                 if (_intPtrMarshallers.TryGetValue(type, out ptrMarshaller))
                 {
-                    return (long) ((IntPtr) ptrMarshaller.GetIntPtr(instance));
+                    return (long) ptrMarshaller.GetIntPtr(instance);
                 }
 
                 foreach (var item in _baseClassIntPtrMarshallers)
@@ -147,7 +147,7 @@ namespace WinRTBridge
 
                     if (typeInfo.IsAssignableFrom(type.GetTypeInfo()))
                     {
-                        return (long) ((IntPtr) item.Value.GetIntPtr(instance));
+                        return (long) item.Value.GetIntPtr(instance);
                     }
                 }
 
@@ -185,7 +185,7 @@ namespace WinRTBridge
             try
             {
                 _marshalFirstFieldIntoNativePtrDelegate = MarshalFirstFieldIntoNativePtrGC;
-                return (long) ((IntPtr) Marshal.GetFunctionPointerForDelegate<MarshalFirstFieldIntoNativePtrDelegate>(_marshalFirstFieldIntoNativePtrDelegate));
+                return (long) Marshal.GetFunctionPointerForDelegate<MarshalFirstFieldIntoNativePtrDelegate>(_marshalFirstFieldIntoNativePtrDelegate);
             }
             catch (System.Exception ex)
             {
@@ -204,7 +204,7 @@ namespace WinRTBridge
             try
             {
                 _marshalNativePtrIntoFirstFieldDelegate = MarshalNativePtrIntoFirstFieldGC;
-                return (long) ((IntPtr) Marshal.GetFunctionPointerForDelegate<MarshalNativePtrIntoFirstFieldDelegate>(_marshalNativePtrIntoFirstFieldDelegate));
+                return (long) Marshal.GetFunctionPointerForDelegate<MarshalNativePtrIntoFirstFieldDelegate>(_marshalNativePtrIntoFirstFieldDelegate);
             }
             catch (System.Exception ex)
             {
@@ -797,7 +797,7 @@ namespace WinRTBridge
                 detailPrototype.bendFactor = bendFactor;
                 detailPrototype.renderMode = (DetailRenderMode) renderMode;
                 // Any nonzero value means true, which matches the 1/0 encoding used when sending.
-                detailPrototype.usePrototypeMesh = usePrototypeMesh != 0 ? true : false;
+                detailPrototype.usePrototypeMesh = usePrototypeMesh != 0;
             }
         }
 
@@ -919,7 +919,7 @@ namespace WinRTBridge
         public long MarshallNativeMonoReflectionProbeBlendInfoTo(long probe, float weight)
         {
             UnityEngine.Rendering.ReflectionProbeBlendInfo c = new UnityEngine.Rendering.ReflectionProbeBlendInfo();
-            c.probe = (ReflectionProbe) (GCHandledObjects.GCHandleToObject(probe));
+            c.probe = (ReflectionProbe) GCHandledObjects.GCHandleToObject(probe);
             c.weight = weight;
 
             return GCHandledObjects.ObjectToGCHandle(c);

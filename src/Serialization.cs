@@ -103,7 +103,7 @@ namespace WinRTBridge
                         // new default instance is put back into the field and written a second
                         // time.
                         bool valueWasClearedInPlace = writer.WriteValue(member.FieldType, member.GetValue(target));
-                        if (valueWasClearedInPlace == true)
+                        if (valueWasClearedInPlace)
                         {
                             //Serialization just cleared the struct fields
                             //for speed reasons this is done in place

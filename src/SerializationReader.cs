@@ -79,7 +79,7 @@ namespace WinRTBridge
             // The byte alignment rule is used here, which matches the check for bool in
             // ShouldAlign.
             _serializationReader_Read((long)(&data), 1, Serialization.ShouldAlign(typeof(byte)));
-            return (int)data != 0;
+            return data != 0;
         }
 
         internal object ReadGenericList(Type type)

@@ -67,7 +67,7 @@ namespace WinRTBridge
         /// </summary>
         public bool CompareObjects(long a, long b)
         {
-            return (GCHandledObjects.GCHandleToObject(a) == GCHandledObjects.GCHandleToObject(b)) ? true : false;
+            return GCHandledObjects.GCHandleToObject(a) == GCHandledObjects.GCHandleToObject(b);
         }
 
         public int GCMaxGeneration()
@@ -123,62 +123,52 @@ namespace WinRTBridge
         /// </summary>
         public static long ThrowNewException(string message)
         {
-            Exception ex = new Exception(message);
-            return GCHandledObjects.ObjectToGCHandleRetain(ex);
+            return GCHandledObjects.ObjectToGCHandleRetain(new Exception(message));
         }
 
         public static long ThrowNewArgumentException(string message)
         {
-            ArgumentException ex = new ArgumentException(message);
-            return GCHandledObjects.ObjectToGCHandleRetain(ex);
+            return GCHandledObjects.ObjectToGCHandleRetain(new ArgumentException(message));
         }
 
         public static long ThrowNewArgumentNullException(string paramName)
         {
-            ArgumentNullException ex = new ArgumentNullException(paramName);
-            return GCHandledObjects.ObjectToGCHandleRetain(ex);
+            return GCHandledObjects.ObjectToGCHandleRetain(new ArgumentNullException(paramName));
         }
 
         public static long ThrowNewIndexOutOfRangeException(string message)
         {
-            IndexOutOfRangeException ex = new IndexOutOfRangeException(message);
-            return GCHandledObjects.ObjectToGCHandleRetain(ex);
+            return GCHandledObjects.ObjectToGCHandleRetain(new IndexOutOfRangeException(message));
         }
 
         public static long ThrowNewInvalidOperationException(string message)
         {
-            InvalidOperationException ex = new InvalidOperationException(message);
-            return GCHandledObjects.ObjectToGCHandleRetain(ex);
+            return GCHandledObjects.ObjectToGCHandleRetain(new InvalidOperationException(message));
         }
 
         public static long ThrowNewNotImplementedException(string message)
         {
-            NotImplementedException ex = new NotImplementedException(message);
-            return GCHandledObjects.ObjectToGCHandleRetain(ex);
+            return GCHandledObjects.ObjectToGCHandleRetain(new NotImplementedException(message));
         }
 
         public static long ThrowNewNullReferenceException(string message)
         {
-            NullReferenceException ex = new NullReferenceException(message);
-            return GCHandledObjects.ObjectToGCHandleRetain(ex);
+            return GCHandledObjects.ObjectToGCHandleRetain(new NullReferenceException(message));
         }
 
         public static long ThrowNewInvalidCastException(string message)
         {
-            InvalidCastException ex = new InvalidCastException(message);
-            return GCHandledObjects.ObjectToGCHandleRetain(ex);
+            return GCHandledObjects.ObjectToGCHandleRetain(new InvalidCastException(message));
         }
 
         public static long ThrowNewSecurityException(string message)
         {
-            System.Security.SecurityException ex = new System.Security.SecurityException(message);
-            return GCHandledObjects.ObjectToGCHandleRetain(ex);
+            return GCHandledObjects.ObjectToGCHandleRetain(new System.Security.SecurityException(message));
         }
 
         public static long ThrowNewUnityException(string message)
         {
-            UnityException ex = new UnityException(message);
-            return GCHandledObjects.ObjectToGCHandleRetain(ex);
+            return GCHandledObjects.ObjectToGCHandleRetain(new UnityException(message));
         }
     }
 }
